@@ -1,0 +1,26 @@
+using UnityEngine;
+
+// ********************** Utilities ***************************************************
+
+public enum Technologies{
+	/// <summary>
+	/// Nothing is first, so it is the default value, 0, of a Technologies field.
+	/// </summary>
+	Nothing,
+	Mining,
+	Fishing,
+	AnimailHusbandry,
+	Farming,
+	Construction,
+	Forestry,
+	Riding,
+	Sailing
+};
+
+public enum LeanProp { // options for different valid properties that you can tween
+	position, localPosition, x, y, z, localX, localY, localZ, scale, color /* DO NOT MOVE FROM LAST*/
+}
+ 
+namespace DentedPixel {
+	public class LeanDummy {}
+}
