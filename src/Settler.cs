@@ -10,7 +10,6 @@ public class Settler : Unit
         if(village != null) {
             
             GameManager.instance.map.SwitchTile(village, pos);
-            GameManager.instance.currentPlayer.AddInteractable(village.tilePrefab.GetComponent<Interacable>());
             GameManager.instance.Despawn(this);
         } else Debug.LogWarning("Village for the biom: " + biom.name + " not assigned");
     }

@@ -61,6 +61,7 @@ public class TileHandler : Interacable
     public override void OnFocus()
     {
         base.OnFocus();
+        SpawnTileFrame();
 
         float offset = 0.02f;
         // moveY targets world Y, so the bounce runs up to 0.02, down to -0.02, then back to 0:

@@ -49,6 +49,9 @@ public class VillageController : Interacable
         _tiles = new List<Vector2Int>();
         size = initialSize;    
         UpdateUI();
+
+        // The village on the map belongs to the player who founded it.
+        GameManager.instance.currentPlayer.AddInteractable(this);
     }
 
     void OnSizeChange()
