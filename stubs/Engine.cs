@@ -23,7 +23,7 @@ namespace UnityEngine
             {
                 foreach (MonoBehaviour behaviour in waiting)
                 {
-                    if (!behaviour.gameObject.activeInHierarchy || behaviour.started) continue;
+                    if (!behaviour.gameObject.activeInHierarchy) continue;
                     behaviour.started = true;
                     behaviour.Send("Start");
                 }
