@@ -95,8 +95,7 @@ public class PlayTests
     {
         Vector2Int horses = Cells.First(h => TileName(h) == "Horses" && Manager.GetInteractable(h) == null && Cells.Any(p => Beside(p, h)));
         Vector2Int village = Cells.First(p => Beside(p, horses));
-        Manager.SpawnInteractable(Manager.Settler, village);
-        Run("wait 1");
+        SpawnSettler(village);
         Click(village);
         Run("press Settle");
         return (village, horses);

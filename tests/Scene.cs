@@ -32,9 +32,11 @@ static class Scene
     public static string TileName(Vector2Int pos) => Map.getTile(pos).name;
 
     /// <summary>A new settler of the current player on the first free tile of that kind, started.</summary>
-    public static Unit SpawnSettler(string tileName)
+    public static Unit SpawnSettler(string tileName) =>
+        SpawnSettler(Cells.First(p => TileName(p) == tileName && Manager.GetInteractable(p) == null));
+
+    public static Unit SpawnSettler(Vector2Int pos)
     {
-        Vector2Int pos = Cells.First(p => TileName(p) == tileName && Manager.GetInteractable(p) == null);
         Manager.SpawnInteractable(Manager.Settler, pos);
         Run("wait 1");
         return Manager.GetUnit(pos);
