@@ -25,7 +25,7 @@ public class GlobalUIHandler : MonoBehaviour
     }
 
     private void Update() {
-        if(Input.GetButtonDown("Cancel") && !menuActive) {
+        if(Input.GetButtonDown("Cancel") && (pauseMenu.activeSelf || !menuActive)) {
             pauseMenu.SetActive(!pauseMenu.activeSelf);
         }
     }

@@ -80,7 +80,7 @@ public class Pathfinder
 
 						if(!nodes[next.x, next.y].walkable) continue;
 
-						if (closedList.Contains(nodes[next.x, next.y]))
+						if (closedList.Exists(node => node.pos == next))
 							continue;
 
 						childs.Add(nodes[next.x,next.y]);

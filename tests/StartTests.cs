@@ -89,6 +89,10 @@ public class StartTests
             Assert.True(Math.Max(Math.Abs(path[i].x - path[i - 1].x), Math.Abs(path[i].y - path[i - 1].y)) == 1);
         Assert.Null(pathfinder.FindPath(start, start + right));
 
+        // A wall of water open only at the top: the search backs out of the dead end before it.
+        foreach (Vector2Int p in Cells) Map.SwitchTile(p.x == 6 && p.y < 7 ? water : Map.getTile(start), p);
+        Assert.Contains(new Vector2Int(6, 7), pathfinder.FindPath(new Vector2Int(0, 0), new Vector2Int(11, 0)));
+
         var steps = new System.Collections.Generic.Stack<Vector2Int>(new[] { new Vector2Int(2, 1), new Vector2Int(1, 0), new Vector2Int(0, 0) });
         Assert.Equal(1 + Math.Sqrt(2), pathfinder.totalCost(steps), 5);
     }
