@@ -106,10 +106,10 @@ public class GameManager : MonoBehaviour
 
     public Interacable GetInteractable(Vector2Int pos) {
         for(int i = 0; i < players.Length; i++) {
-            foreach(Transform interactable in players[i].transform) {
-                Interacable inter = interactable.GetComponent<Interacable>();
-                if(inter != null) {
-                    if(inter.transform.position == new Vector3(pos.x, 0 , pos.y)) return inter;
+            foreach(Transform child in players[i].transform) {
+                Interacable interactable = child.GetComponent<Interacable>();
+                if(interactable != null) {
+                    if(interactable.transform.position == new Vector3(pos.x, 0 , pos.y)) return interactable;
                 }
             }
         }
@@ -118,10 +118,10 @@ public class GameManager : MonoBehaviour
 
     public Unit GetUnit(Vector2Int pos) {
         for(int i = 0; i < players.Length; i++) {
-            foreach(Transform unit in players[i].transform) {
-                Unit inter = unit.GetComponent<Unit>();
-                if(inter != null) {
-                    if(inter.transform.position == new Vector3(pos.x, 0 , pos.y)) return inter;
+            foreach(Transform child in players[i].transform) {
+                Unit unit = child.GetComponent<Unit>();
+                if(unit != null) {
+                    if(unit.transform.position == new Vector3(pos.x, 0 , pos.y)) return unit;
                 }
             }
         }

@@ -266,8 +266,8 @@ public class MapController : MonoBehaviour
     }
 
     public void DeleteHighlights() {
-        foreach(GameObject Highlight in Highlights) {
-            Destroy(Highlight);
+        foreach(GameObject highlight in Highlights) {
+            Destroy(highlight);
         }
         Highlights.Clear();
     }
