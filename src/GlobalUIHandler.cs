@@ -65,7 +65,7 @@ public class GlobalUIHandler : MonoBehaviour
     }
 
     public void HideRecourceUI() {
-        foreach(Transform child in RecourceUI.transform.GetChild(0).transform) {
+        foreach(Transform child in RecourceUI.transform.GetChild(0)) {
             Destroy(child.gameObject);
         }
         RecourceUI.SetActive(false);

@@ -135,7 +135,7 @@ public class MapController : MonoBehaviour
                 }
 
                 foreach(Vector2Int p in positions) {
-                    Destroy(tiles[p.x, p.y].gameObject);
+                    Destroy(tiles[p.x, p.y]);
                     tiles[p.x, p.y] = SpawnTile(tile, p);
                 }
             }
@@ -168,7 +168,7 @@ public class MapController : MonoBehaviour
             }
 
             foreach(Vector2Int p in OuterPositions) {
-                Destroy(tiles[p.x, p.y].gameObject);
+                Destroy(tiles[p.x, p.y]);
                 tiles[p.x, p.y] = SpawnTile(biom.borderTile, p);
             }
         }
@@ -185,7 +185,7 @@ public class MapController : MonoBehaviour
 
     public void ReplaceToBase(Vector2Int pos) {
         Biom biom = getBiom(pos);
-        Destroy(tiles[pos.x, pos.y].gameObject);
+        Destroy(tiles[pos.x, pos.y]);
         tiles[pos.x, pos.y] = SpawnTile(biom.tiles[0], pos);
     }
 
@@ -343,7 +343,7 @@ public class MapController : MonoBehaviour
                     GameObject border = Instantiate(borderPrefab, worldCanvas.transform);
                     border.transform.localPosition = absPos + new Vector3(0f, 0f, -0.01f) + offset;
                     if(offset == new Vector3(0f, 0.5f, 0f) || offset == new Vector3(0f, -0.5f, 0f)) {
-                        border.transform.eulerAngles = new Vector3(0f, 0f, 0f);
+                        border.transform.eulerAngles = Vector3.zero;
                     } else if(offset == new Vector3(0.5f, 0f, 0f) || offset == new Vector3(-0.5f, 0f, 0f)) {
                         border.transform.eulerAngles = new Vector3(0f, 90f, 0f);
                     }
@@ -356,7 +356,7 @@ public class MapController : MonoBehaviour
     public void SwitchTile(Tile newTile, Vector2Int pos) {
         Vector3 rot = tiles[pos.x, pos.y].transform.eulerAngles;
 
-        Destroy(tiles[pos.x, pos.y].gameObject);
+        Destroy(tiles[pos.x, pos.y]);
         tiles[pos.x, pos.y] = SpawnTile(newTile, pos);
         
         if(!newTile.randomRotation) tiles[pos.x, pos.y].transform.eulerAngles = rot;

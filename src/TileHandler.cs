@@ -73,10 +73,9 @@ public class TileHandler : Interacable
             // Reset per item and cleared unless the break fires, so after a match the flag stays
             // true.
             IsInVillage = true;
-            if (interacable is VillageController)
+            if (interacable is VillageController village)
             {
-                VillageController Vi = (VillageController)interacable;
-                if (Vi.Contains(this))
+                if (village.Contains(this))
                 {
                     break;
                 }

@@ -122,7 +122,7 @@ public abstract class Unit : Interacable
         // Searches the (2*fpt+1) square minus the unit's own tile: fpt 1 gives 8 candidates.
         int fpt = stats.fpt;
 
-        MapController Map = GameManager.instance.map.GetComponent<MapController>();
+        MapController Map = GameManager.instance.map;
 
         for (int i = -fpt; i <= fpt; i++)
         {
