@@ -91,7 +91,6 @@ public class Pathfinder
                 {
 					child.parent = current;
 					child.gCost = current.gCost + 1;
-					// Squared distance: an offset of 3,4 gives 25.
 					child.hCost = Mathf.Pow(child.pos.x - targetPos.x, 2f) + Mathf.Pow(child.pos.y - targetPos.y , 2f);
 
 					openList.Add(child);
@@ -104,8 +103,7 @@ public class Pathfinder
     }
 
 	/// <summary>
-	/// Pops the whole stack, leaving the path empty; one straight step plus one diagonal gives 1 +
-	/// 1.414 = 2.414, a single position 0.
+	/// Pops the whole stack, leaving the path empty.
 	/// </summary>
 	public float totalCost(Stack<Vector2Int> path)
     {

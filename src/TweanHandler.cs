@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Shrinks to factor times the scale taken at Start, then back, 0.1 s each; 0.95 of 1 gives 0.95.
+/// Shrinks to factor times the scale taken at Start, then back, 0.1 s each.
 /// </summary>
 public class TweanHandler : MonoBehaviour
 {

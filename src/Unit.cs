@@ -119,7 +119,7 @@ public abstract class Unit : Interacable
 
     public void UpdateMoveablePos()
     {
-        // Searches the (2*fpt+1) square minus the unit's own tile: fpt 1 gives 8 candidates.
+        // Searches the (2*fpt+1) square minus the unit's own tile.
         int fpt = stats.fpt;
 
         MapController Map = GameManager.instance.map;

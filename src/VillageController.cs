@@ -63,8 +63,7 @@ public class VillageController : Interacable
         GameObject[,] tiles = GameManager.instance.map.tiles;
         int xMax = tiles.GetUpperBound(0);
         int yMax = tiles.GetUpperBound(1);
-        // Claims the square of side 2*size+1 around the village, clipped at the map edge: size 1
-        // gives 3x3 = 9 tiles.
+        // Claims the square of side 2*size+1 around the village, clipped at the map edge.
         for (int x = tiles.GetLowerBound(0); x <= xMax; x++)
         {
             for (int y = tiles.GetLowerBound(1); y <= yMax; y++)

@@ -3,9 +3,6 @@ using UnityEngine;
 // ********************** Utilities ***************************************************
 
 public enum Technologies{
-	/// <summary>
-	/// Nothing is first, so it is the default value, 0, of a Technologies field.
-	/// </summary>
 	Nothing,
 	Mining,
 	Fishing,
